@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class click_open_link : MonoBehaviour {
+	
+	public string link;
+
+	void OnMouseDown () {
+		Application.OpenURL (link);
+	}
+
+}

@@ -716,6 +716,7 @@ public class marble : MonoBehaviour
 				Collider2D[] cols = Physics2D.OverlapCircleAll(align, diam/1.3f);
 				for(int i = 0; i < cols.Length; i++)
 				{
+					if(cols[i].gameObject == this.gameObject) continue;
 					marble mscr = cols[i].GetComponent<marble>();
 					
 					if(mscr && mscr.covered == false && cols[i].tag == "marble" && !cols[i].name.Contains("notr"))

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the game as the example does, with the server stand-in behind http_proxy.</summary>
+public static class Game
+{
+	static readonly int port;
+	static BubbleServer server;
+	public static string dir;
+
+	static Game()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+	}
+
+	/// <summary>A new save folder (with that save, if any), the title scene, one second of frames.</summary>
+	public static void Start(string save = null, bool online = true, bool cheat = false)
+	{
+		server?.Stop();
+		server = online ? new BubbleServer(port) : null;
+		dir = Path.Combine(Path.GetTempPath(), "bubblepop-test-" + Guid.NewGuid());
+		Directory.CreateDirectory(dir);
+		if (save != null) File.WriteAllText(Path.Combine(dir, "save.txt"), save);
+		if (cheat) File.WriteAllText(Path.Combine(dir, "cheat"), "");
+		Scenes.Setup(dir);
+		Engine.LoadScene("title");
+		Engine.Run(1);
+	}
+
+	/// <summary>A save in the game's format: level, lives, time, volume, sensibility, records.</summary>
+	public static string Save(int level, int lives, long time, params float[] records) =>
+		string.Join("\n", new object[] { level, lives, time, 1, 1 }.Concat(records.Cast<object>())) + "\n";
+
+	public static long ServerTime() =>
+		DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+
+	/// <summary>Title, then the map, then level n's preview and PLAy: the way a player gets there.</summary>
+	public static void ToLevel(int n)
+	{
+		Play("tap 300 300", "wait 1.5");
+		Engine.Run(0.5f);
+		Marker(n);
+		Play("wait 1.5", "tap 300 512", "wait 2");
+		Assert.Equal(n.ToString(), Application.loadedLevelName);
+	}
+
+	/// <summary>Taps the marker of level n where the screen shows its number.</summary>
+	public static void Marker(int n)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.FindGameObjectsWithTag("level").First(g => g.name == n.ToString()).transform.position);
+		Play($"tap {p.x:F0} {p.y:F0}");
+	}
+
+	public static void Play(params string[] lines)
+	{
+		foreach (string line in lines) Program.Play(line);
+	}
+
+	public static string Screen => Program.Screenshot();
+}

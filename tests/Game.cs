@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,8 @@ public static class Game
 	static readonly int port;
 	static BubbleServer server;
 	public static string dir;
+	static readonly FieldInfo[] state = typeof(MAIN).GetFields(BindingFlags.Public | BindingFlags.Static);
+	static readonly object[] firstStart = state.Select(f => f.GetValue(null)).ToArray();
 
 	static Game()
 	{
@@ -33,6 +36,13 @@ public static class Game
 		Directory.CreateDirectory(dir);
 		if (save != null) File.WriteAllText(Path.Combine(dir, "save.txt"), save);
 		if (cheat) File.WriteAllText(Path.Combine(dir, "cheat"), "");
+		Restart();
+	}
+
+	/// <summary>The game started again on the same save folder, with MAIN as at a first start.</summary>
+	public static void Restart()
+	{
+		for (int i = 0; i < state.Length; i++) state[i].SetValue(null, firstStart[i]);
 		Scenes.Setup(dir);
 		Engine.LoadScene("title");
 		Engine.Run(1);
@@ -61,6 +71,15 @@ public static class Game
 		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.FindGameObjectsWithTag("level").First(g => g.name == n.ToString()).transform.position);
 		Play($"tap {p.x:F0} {p.y:F0}");
 	}
+
+	/// <summary>Taps an object where the screen shows it.</summary>
+	public static void Tap(Component c)
+	{
+		Vector3 p = Camera.main.WorldToScreenPoint(c.transform.position);
+		Play($"tap {p.x:F0} {p.y:F0}");
+	}
+
+	public static T Find<T>(System.Func<T, bool> which) where T : Component => Engine.SceneObjects<T>().First(which);
 
 	public static void Play(params string[] lines)
 	{

@@ -69,7 +69,7 @@ public static class Program
 			if (p.x < 0 || p.x > Screen.width || p.y < 0 || p.y > Screen.height) continue;
 			s.AppendLine($"text  \"{Flat(t.text)}\" at {p.x:F0} {p.y:F0}" + (t.color.a < 0.5f ? " (dim)" : ""));
 		}
-		foreach (var (r, text) in GUI.labels)
+		foreach (var (r, text) in GUI.labels.Where(l => l.rect.height >= 1))
 			s.AppendLine($"label \"{Flat(text)}\" at {r.x + r.width / 2:F0} {Screen.height - r.y - r.height / 2:F0}");
 		foreach (Collider2D c in Engine.SceneObjects<Collider2D>())
 			if (cam && c.enabled && Engine.Tappable(c.gameObject))

@@ -39,7 +39,6 @@ public static class Scenes
 		{
 			g.AddComponent<AudioSource>();
 			g.AddComponent<allmusic>().mus = new[] { Clip("track_1"), Clip("track_2"), Clip("track_3") };
-			g.AddComponent<audio0to1>();
 		}));
 		message = Asset("message", g =>
 		{
@@ -158,6 +157,10 @@ public static class Scenes
 		Obj("cylinder", -2.8f, 40, null).AddComponent<cylinder_rot>().rot = 20;
 		Obj("cloud", 2.5f, 30, null).AddComponent<fixed_pos>();
 		Obj("deco", 0, 60, null).AddComponent<set_name>().nome = "sign";
+		// The map's own music fades in; a level's music is faded in and out by motor alone.
+		GameObject music = Obj("music", 0, 0, cam);
+		music.AddComponent<AudioSource>().clip = Clip("map_music");
+		music.AddComponent<audio0to1>();
 		GameObject sparks = Obj("sparks", 0, 25, null);
 		sparks.AddComponent<ParticleSystem>();
 		sparks.AddComponent<emitter_ctrl>();

@@ -5,6 +5,7 @@ public class general_ctrl : MonoBehaviour {
 	public GameObject red_line;
 	
 	void Start () {
+		InvokeRepeating("redline", 0.0f, 0.5f);
 	}
 	
 	/// <summary>

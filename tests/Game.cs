@@ -81,6 +81,21 @@ public static class Game
 
 	public static T Find<T>(System.Func<T, bool> which) where T : Component => Engine.SceneObjects<T>().First(which);
 
+	/// <summary>Lays the board out anew, as a level's editor would: colour, x, y for each bubble.</summary>
+	public static void Board(params (int colour, float x, float y)[] bubbles)
+	{
+		foreach (GameObject g in Bubbles) UnityEngine.Object.Destroy(g);
+		Transform level = GameObject.FindWithTag("level").transform;
+		foreach (var b in bubbles)
+			((GameObject)UnityEngine.Object.Instantiate(Resources.Load("marble_" + b.colour), new Vector3(b.x, b.y, 0), Quaternion.identity)).transform.parent = level;
+	}
+
+	/// <summary>The colour number of the next bubble the cannon shoots, or of the one after it.</summary>
+	public static int Next(int which = 1) =>
+		int.Parse(Find<SpriteRenderer>(r => r.name == "next" + which).sprite.name.Replace("marble_", ""));
+
+	public static GameObject[] Bubbles => GameObject.FindGameObjectsWithTag("marble");
+
 	public static void Play(params string[] lines)
 	{
 		foreach (string line in lines) Program.Play(line);

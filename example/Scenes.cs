@@ -2,6 +2,7 @@
 // its files, and sets the scripts' public fields as an editor would. Art and sound are blank.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class Scenes
@@ -12,7 +13,7 @@ public static class Scenes
 	static Sprite[] doubles;
 
 	/// <summary>Objects whose sprite the example prints, found by name.</summary>
-	public static readonly string[] Watched = { "next1", "next2", "face", "red_line", "helper", "boss" };
+	public static readonly string[] Watched = { "next1", "next2", "face", "red_line", "helper", "boss", "skull", "cover(Clone)", "portal_1_in", "portal_1_out" };
 
 	/// <summary>Sets up the screen and the assets, and makes Engine load scenes from here.</summary>
 	public static void Setup(string dataPath)
@@ -207,9 +208,61 @@ public static class Scenes
 
 		System.Random rng = new System.Random(n);
 		int rows = n == 1 ? 4 : Math.Min(5 + n / 30, 9);
+		marble[,] board = new marble[rows, 7];
 		for (int r = 0; r < rows; r++)
 			for (int j = 0; j < (r % 2 == 0 ? 7 : 6); j++)
-				Bubble(level, n == 1 ? 1 + (j / 2 + r / 2) % 3 : 1 + rng.Next(k), r, j);
+				board[r, j] = Bubble(level, colours[n == 1 ? (j / 2 + r / 2) % 3 : rng.Next(k)], r, j);
+		if (n == 2 || n == 5)
+		{
+			boss_ctrl b = Rows(cam.gameObject, c.marbles);
+			b.disturb_freq = 5;
+		}
+		if (n == 2)
+		{
+			boss_ctrl b = cam.GetComponent<boss_ctrl>();
+			b.dist_guy = Obj("helper", -6, 12.4f).transform;
+			Sprite(b.dist_guy.gameObject, "helper_0");
+			b.dg_ico = new[] { Spr("helper_0"), Spr("helper_1") };
+			board[0, 3].covered = board[3, 4].covered = true;
+			board[1, 2].hidden = true;
+			board[4, 1].explosive = true;
+			board[4, 3].bomb_timer = 3;
+			board[4, 3].bombtext = Text(Obj("bomb_count", 0, 16.1f, board[4, 3].transform), "");
+		}
+		if (n == 3)
+		{
+			Special(board, 4, 3, "marble_magic_notr");
+			Special(board, 4, 5, "marble_glass_notr_nc_stab_destroyunder").invisible = true;
+			board[0, 6].nome = board[0, 6].nome + "_nc";
+			board[4, 0].nome = board[4, 0].nome + "_stab";
+			board[4, 6].nome = board[4, 6].nome + "_destroyunder";
+			foreach (var (tag, x, y) in new[] { ("portal_in", -1.6f, 13.0f), ("portal_out", 1.6f, 14.4f) })
+			{
+				GameObject p = Obj("portal_1_" + tag.Substring(7), x, y);
+				p.tag = tag;
+				Sprite(p, tag);
+				CircleCollider2D t = p.AddComponent<CircleCollider2D>();
+				t.radius = 0.3f;
+				t.isTrigger = true;
+			}
+			c.marbles = colours[..k].Append((GameObject)Resources.Load("marble_glass_notr_nc_stab_destroyunder")).ToArray();
+			c.coda = new[] { k, 0, 1 };
+			c.start_abbassa = 2;
+			c.abb_freq = 3;
+		}
+		if (n == 5)
+		{
+			GameObject boss = Obj("boss", 0, 20.6f);
+			boss.tag = "boss";
+			Sprite(boss, "boss_0");
+			boss_ctrl b = Rows(boss, c.marbles);
+			b.is_boss = true;
+			b.ico = new[] { Spr("boss_0"), Spr("boss_1"), Spr("boss_2"), Spr("boss_3") };
+			b.mega_incazzed = 3;
+			b.rilancia = true;
+			b.disturb_freq = 4;
+			c.coda = new[] { 0, 1, 2, 3, 0 };
+		}
 
 		if (n == 1)
 		{
@@ -223,13 +276,30 @@ public static class Scenes
 	}
 
 	/// <summary>A bubble of the board, row r from the top, column j.</summary>
-	static marble Bubble(GameObject level, int colour, int r, int j)
+	static marble Bubble(GameObject level, GameObject prefab, int r, int j)
 	{
 		float x = (r % 2 == 0 ? -2.4f : -2.0f) + 0.8f * j;
-		GameObject g = (GameObject)UnityEngine.Object.Instantiate(colours[colour - 1], new Vector3(x, MAIN.STARTY - 0.7f * r, 0), Quaternion.identity);
-		g.name = "marble_" + colour;
+		GameObject g = (GameObject)UnityEngine.Object.Instantiate(prefab, new Vector3(x, MAIN.STARTY - 0.7f * r, 0), Quaternion.identity);
 		g.transform.parent = level.transform;
 		return g.GetComponent<marble>();
+	}
+
+	/// <summary>Puts a special bubble in the place of the board's bubble at row r, column j.</summary>
+	static marble Special(marble[,] board, int r, int j, string nome)
+	{
+		GameObject old = board[r, j].gameObject;
+		UnityEngine.Object.Destroy(old);
+		return board[r, j] = Bubble(old.transform.parent.gameObject, (GameObject)Resources.Load(nome), r, j);
+	}
+
+	/// <summary>The spawner of the rows that rise from below.</summary>
+	static boss_ctrl Rows(GameObject on, GameObject[] marbles)
+	{
+		boss_ctrl b = on.AddComponent<boss_ctrl>();
+		b.spwn = Obj("spawn", -2.4f, 9.2f).transform;
+		b.marbles_throw = marbles;
+		b.pup = Clip("pup");
+		return b;
 	}
 
 	static GameObject Marble(string nome)

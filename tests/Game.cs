@@ -81,13 +81,28 @@ public static class Game
 
 	public static T Find<T>(System.Func<T, bool> which) where T : Component => Engine.SceneObjects<T>().First(which);
 
-	/// <summary>Lays the board out anew, as a level's editor would: colour, x, y for each bubble.</summary>
-	public static void Board(params (int colour, float x, float y)[] bubbles)
+	/// <summary>Lays the board out anew, as a level's editor would: the bubble's name without
+	/// "marble_" (its colour, a prefab's or with "_nc", "_stab", "_destroyunder" added), x, y.</summary>
+	public static marble[] Board(params (object name, float x, float y)[] bubbles)
 	{
 		foreach (GameObject g in Bubbles) UnityEngine.Object.Destroy(g);
 		Transform level = GameObject.FindWithTag("level").transform;
-		foreach (var b in bubbles)
-			((GameObject)UnityEngine.Object.Instantiate(Resources.Load("marble_" + b.colour), new Vector3(b.x, b.y, 0), Quaternion.identity)).transform.parent = level;
+		return bubbles.Select(b =>
+		{
+			string nome = "marble_" + b.name;
+			UnityEngine.Object prefab = Resources.Load(nome) ?? Resources.Load(nome.Substring(0, 8));
+			GameObject g = (GameObject)UnityEngine.Object.Instantiate(prefab, new Vector3(b.x, b.y, 0), Quaternion.identity);
+			g.transform.parent = level;
+			g.GetComponent<marble>().nome = nome;
+			return g.GetComponent<marble>();
+		}).ToArray();
+	}
+
+	/// <summary>Destroys every bubble but those at these places.</summary>
+	public static void Keep(params (float x, float y)[] at)
+	{
+		foreach (GameObject g in Bubbles)
+			if (!at.Any(p => Vector2.Distance(new Vector2(p.x, p.y), g.transform.position) < 0.1f)) UnityEngine.Object.Destroy(g);
 	}
 
 	/// <summary>The colour number of the next bubble the cannon shoots, or of the one after it.</summary>

@@ -128,7 +128,7 @@ public class LevelTests
 	{
 		ToLevel(4, 2);
 		int s = Game.Next(), other = s % 4 + 1;
-		List<(int, float, float)> column = new List<(int, float, float)>();
+		List<(object, float, float)> column = new List<(object, float, float)>();
 		for (int r = 0; r < 10; r++) column.Add((r % 2 == 0 ? other : other % 4 + 1 == s ? s % 4 + 1 : other % 4 + 1, r % 2 == 0 ? 0 : -0.4f, 18.9f - 0.7f * r));
 		Game.Board(column.ToArray());
 		Game.Play("tap 300 300", "wait 1");

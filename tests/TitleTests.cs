@@ -33,7 +33,7 @@ public class TitleTests
 		Game.Start(Game.Save(1, 2, then));
 		int first = 600 - (int)(then % 600), away = MAIN.current_time - (int)then;
 		Assert.InRange(away, 1900, 1902);
-		Assert.Equal(2 + 1 + (away - first) / 600, MAIN.vite);
+		Assert.Equal(System.Math.Min(5, 2 + 1 + (away - first) / 600), MAIN.vite);
 		Assert.StartsWith("1\n" + MAIN.vite + "\n" + MAIN.current_time + "\n", File.ReadAllText(Path.Combine(Game.dir, "save.txt")).Replace("\r", ""));
 	}
 

@@ -8,7 +8,7 @@ using UnityEngine;
 public static class Scenes
 {
 	public const float CameraSize = 7.5f;
-	static GameObject marker, message, heartFull, heartEmpty, exitButton, multiplier, placeholder, cover;
+	static GameObject message, heartFull, heartEmpty, exitButton, multiplier, placeholder, cover;
 	static GameObject[] colours;
 	static Sprite[] doubles;
 

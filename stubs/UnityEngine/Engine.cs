@@ -23,7 +23,6 @@ namespace UnityEngine
 		internal static readonly List<(GameObject target, float due)> destroys = new List<(GameObject, float)>();
 		internal static readonly List<Call> invokes = new List<Call>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static List<MonoBehaviour> pendingAwake;
 		static string pendingLevel;
 		static bool endOfFrame;
 		static int frame;
@@ -61,18 +60,12 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in objects.Where(g => !g.Root().kept && !g.Root().asset).ToList()) Kill(g);
 			Application.loadedLevelName = name;
-			pendingAwake = new List<MonoBehaviour>();
 			sceneBuilder(name);
-			List<MonoBehaviour> awake = pendingAwake;
-			pendingAwake = null;
-			foreach (MonoBehaviour m in awake) Awake(m);
 		}
 
 		internal static void Awake(Component c)
 		{
-			if (!(c is MonoBehaviour m)) return;
-			if (pendingAwake != null) pendingAwake.Add(m);
-			else if (m.gameObject.activeInHierarchy) Send(m, "Awake");
+			if (c is MonoBehaviour m && m.gameObject.activeInHierarchy) Send(m, "Awake");
 		}
 
 		internal static void RequestLoad(string name) => pendingLevel = name;

@@ -7,9 +7,9 @@ using System.Net.Http;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
+	public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter }
+	public enum ScaleMode { StretchToFill, ScaleToFit }
 
 	public struct Touch
 	{

@@ -716,7 +716,8 @@ public class marble : MonoBehaviour
 				Collider2D[] cols = Physics2D.OverlapCircleAll(align, diam/1.3f);
 				for(int i = 0; i < cols.Length; i++)
 				{
-					if(cols[i].gameObject == this.gameObject) continue;
+					// Bubbles already of this colour, the landed one included, are left as they are.
+					if(cols[i].name == to) continue;
 					marble mscr = cols[i].GetComponent<marble>();
 					
 					if(mscr && mscr.covered == false && cols[i].tag == "marble" && !cols[i].name.Contains("notr"))

@@ -69,6 +69,17 @@ public class LevelTests
 		Assert.Equal(4 * 100 + 2 * 100 + 40, MAIN.score);
 	}
 
+	[Fact]
+	public void TwoOfAColourDoNotPop()
+	{
+		ToLevel(4);
+		int s = Game.Next();
+		Game.Board((s, 0, 18.9f), (s % 4 + 1, 2.4f, 18.9f));
+		Game.Play("tap 300 300", "wait 1.5");
+		Assert.Equal(3, Game.Bubbles.Length);
+		Assert.Equal(0, MAIN.score);
+	}
+
 	/// <summary>Leaves two bubbles that the next straight shot pops with itself.</summary>
 	static void ClearWithOneShot()
 	{

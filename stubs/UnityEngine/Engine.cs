@@ -70,8 +70,7 @@ namespace UnityEngine
 
 		internal static void RequestLoad(string name) => pendingLevel = name;
 
-		static IEnumerable<MonoBehaviour> Live() =>
-			objects.Where(g => g.inScene && g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+		static List<MonoBehaviour> Live() => SceneObjects<MonoBehaviour>().ToList();
 
 		/// <summary>Host: runs one frame of Time.deltaTime in the engine's order.</summary>
 		public static void Frame()
@@ -82,13 +81,13 @@ namespace UnityEngine
 			foreach (var (target, message) in Input.Step(pointer, pointerHeld)) Send(target, message);
 			Physics2D.Step();
 			List<MonoBehaviour> fresh;
-			while ((fresh = Live().Where(m => !m.started && !m.destroyed).ToList()).Count > 0)
+			while ((fresh = Live().Where(m => !m.started).ToList()).Count > 0)
 				foreach (MonoBehaviour m in fresh)
 				{
 					m.started = true;
 					Send(m, "Start");
 				}
-			foreach (MonoBehaviour m in Live()) if (m.started && m.enabled && !m.destroyed) Send(m, "Update");
+			foreach (MonoBehaviour m in Live()) if (m.started && m.enabled && m.gameObject.activeInHierarchy) Send(m, "Update");
 			foreach (Call c in invokes.ToList())
 			{
 				if (c.due > Time.time + 1e-4f || !c.owner.gameObject.activeInHierarchy || c.owner.destroyed) continue;
@@ -98,7 +97,7 @@ namespace UnityEngine
 			}
 			RunCoroutines();
 			GUI.labels.Clear();
-			foreach (MonoBehaviour m in Live()) if (m.started && m.enabled && !m.destroyed) Send(m, "OnGUI");
+			foreach (MonoBehaviour m in Live()) if (m.started && m.enabled && m.gameObject.activeInHierarchy) Send(m, "OnGUI");
 			endOfFrame = true;
 			RunCoroutines();
 			foreach (var d in destroys.ToList())

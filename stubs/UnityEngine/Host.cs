@@ -50,8 +50,7 @@ namespace UnityEngine
 			List<(MonoBehaviour, string)> messages = new List<(MonoBehaviour, string)>();
 			if (down)
 			{
-				Vector2 world = Camera.main ? Camera.main.ScreenToWorldPoint(position) : (Vector2)position;
-				Collider2D hit = Physics2D.OverlapPointAll(world)
+				Collider2D hit = Physics2D.OverlapPointAll(Camera.main.ScreenToWorldPoint(position))
 					.LastOrDefault(c => Engine.Tappable(c.gameObject));
 				pressed = hit ? hit.gameObject.components.OfType<MonoBehaviour>().ToArray() : new MonoBehaviour[0];
 				messages.AddRange(pressed.Select(m => (m, "OnMouseDown")));

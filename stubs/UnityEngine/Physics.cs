@@ -54,7 +54,7 @@ namespace UnityEngine
 	{
 		internal static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
-		static IEnumerable<Collider2D> Live() => Engine.SceneObjects<Collider2D>().Where(c => c.enabled && !c.destroyed).ToList();
+		static List<Collider2D> Live() => Engine.SceneObjects<Collider2D>().Where(c => c.enabled).ToList();
 
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => Live().Where(c => c.Meets(point, radius)).ToArray();
 		public static Collider2D[] OverlapPointAll(Vector2 point) => OverlapCircleAll(point, 0);
@@ -71,7 +71,7 @@ namespace UnityEngine
 		/// <summary>Moves the bodies that are not kinematic, then sends the contacts that began.</summary>
 		internal static void Step()
 		{
-			List<Collider2D> all = Live().ToList();
+			List<Collider2D> all = Live();
 			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
 			foreach (Rigidbody2D body in Engine.SceneObjects<Rigidbody2D>().ToList())
 			{

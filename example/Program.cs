@@ -83,8 +83,7 @@ public static class Program
 				Vector3 p = cam.WorldToScreenPoint(r.transform.position);
 				if (p.y >= 0 && p.y <= Screen.height) s.AppendLine($"{name} {r.sprite.name} at {p.x:F0} {p.y:F0}");
 			}
-		GameObject can = GameObject.FindGameObjectsWithTag("Untagged").FirstOrDefault(g => g.GetComponent<cannon>());
-		if (can) s.AppendLine($"aim {Angle(can.transform.rotation.eulerAngles.z):F0}");
+		foreach (cannon c in Engine.SceneObjects<cannon>()) s.AppendLine($"aim {Angle(c.transform.rotation.eulerAngles.z):F0}");
 		foreach (var row in GameObject.FindGameObjectsWithTag("marble").GroupBy(g => Math.Round(g.transform.position.y, 1)).OrderByDescending(g => g.Key))
 			s.AppendLine($"row {row.Key:F1}: " + string.Join(" ", row.OrderBy(g => g.transform.position.x)
 				.Select(g => $"{g.name.Replace("marble_", "")}@{g.transform.position.x:F1}" + (g.GetComponent<SpriteRenderer>().color.a < 0.3f ? "?" : ""))));

@@ -33,8 +33,9 @@ public static class Scenes
 		colours = new GameObject[8];
 		for (int i = 0; i < 8; i++) colours[i] = Marble("marble_" + (i + 1));
 		foreach (string special in new[] { "marble_magic_notr", "marble_glass_notr_nc_stab_destroyunder" }) Marble(special);
-		foreach (string effect in new[] { "cover_destr", "stuff/ef_explosive", "stuff/expl", "stuff/ef_brokeglass" })
-			Resources.Add(effect, Asset(effect, Fading));
+		foreach (string effect in new[] { "cover_destr", "stuff/expl" }) Resources.Add(effect, Asset(effect, Fading));
+		foreach (string effect in new[] { "stuff/ef_explosive", "stuff/ef_brokeglass" })
+			Resources.Add(effect, Asset(effect, g => g.AddComponent<ParticleSystem>()));
 		foreach (string clip in new[] { "stuff/bomb_off", "stuff/fire_expl", "stuff/glass_break" }) Resources.Add(clip, Clip(clip));
 		Resources.Add("music", Asset("music", g =>
 		{
@@ -113,7 +114,7 @@ public static class Scenes
 		container.AddComponent<achiv_ctrl>().achiv = icons;
 		GameObject noachi = Obj("noachi", 0, 15.5f, achivPanel.transform);
 		Text(noachi, "No achievements yet");
-		GameObject comingsoon = Obj("comingsoon", 0, MAIN.map_max_y + 2, null);
+		GameObject comingsoon = Obj("comingsoon", 0, MAIN.map_max_y + 2);
 		Text(comingsoon, "Coming soon");
 		GameObject[] panels = { settings, records, achivPanel };
 		for (int i = 0; i < tabs.Length; i++)
@@ -151,18 +152,18 @@ public static class Scenes
 		Sprite(link, "link");
 		link.AddComponent<BoxCollider2D>().size = new Vector2(1, 0.8f);
 		link.AddComponent<click_open_link>().link = "http://bubble-server.example/bubblepop/";
-		for (int i = 0; i < 6; i++) Sprite(Obj("oval", 0, 12 + i * 30, null), "oval").gameObject.AddComponent<oval_color>();
-		rot_obj star = Obj("star", 2.8f, 20, null).AddComponent<rot_obj>();
+		for (int i = 0; i < 6; i++) Sprite(Obj("oval", 0, 12 + i * 30), "oval").gameObject.AddComponent<oval_color>();
+		rot_obj star = Obj("star", 2.8f, 20).AddComponent<rot_obj>();
 		star.rot = new Vector3(0, 0, 1);
 		star.speed = 30;
-		Obj("cylinder", -2.8f, 40, null).AddComponent<cylinder_rot>().rot = 20;
-		Obj("cloud", 2.5f, 30, null).AddComponent<fixed_pos>();
-		Obj("deco", 0, 60, null).AddComponent<set_name>().nome = "sign";
+		Obj("cylinder", -2.8f, 40).AddComponent<cylinder_rot>().rot = 20;
+		Obj("cloud", 2.5f, 30).AddComponent<fixed_pos>();
+		Obj("deco", 0, 60).AddComponent<set_name>().nome = "sign";
 		// The map's own music fades in; a level's music is faded in and out by motor alone.
 		GameObject music = Obj("music", 0, 0, cam);
 		music.AddComponent<AudioSource>().clip = Clip("map_music");
 		music.AddComponent<audio0to1>();
-		GameObject sparks = Obj("sparks", 0, 25, null);
+		GameObject sparks = Obj("sparks", 0, 25);
 		sparks.AddComponent<ParticleSystem>();
 		sparks.AddComponent<emitter_ctrl>();
 		Obj("timer", 0, 0).AddComponent<timer>();
@@ -185,7 +186,7 @@ public static class Scenes
 		mo.io_ico = Sprite(Obj("face", -2.6f, 10.4f), "face_0");
 		mo.me = new Sprite[10];
 		for (int i = 0; i < 10; i++) mo.me[i] = Spr("face_" + i);
-		mo.mul_pos = Obj("mul_pos", 1.5f, 13, null).transform;
+		mo.mul_pos = Obj("mul_pos", 1.5f, 13).transform;
 		mo.mul_obj = multiplier;
 		mo.mul_spr = new Sprite[20];
 		for (int i = 0; i < 20; i++) mo.mul_spr[i] = Spr("x" + (i + 1));

@@ -100,7 +100,7 @@ public class SpecialTests
 		Assert.Equal("marble_glass_notr_nc_stab_destroyunder", shot.nome);
 		Game.Play("wait 1");
 		Assert.False(shot);
-		Assert.Single(Engine.SceneObjects<SpriteRenderer>(), r => r.name == "stuff/ef_brokeglass(Clone)");
+		Assert.Single(Engine.SceneObjects<ParticleSystem>(), r => r.name == "stuff/ef_brokeglass(Clone)");
 		Game.Board((1, 0, 18.9f), ("glass_notr_nc_stab_destroyunder", 0.4f, 18.2f));
 		Game.Play("wait 1.5");
 		Assert.True(At(0.4f, 18.2f).GetComponent<SpriteRenderer>().color.a > 0.9f);

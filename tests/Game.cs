@@ -55,6 +55,21 @@ public static class Game
 	public static long ServerTime() =>
 		DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
+	/// <summary>A start with that level unlocked and those lives; the clock is set back to the start
+	/// of a life's period, so no life comes from the countdown while a test runs.</summary>
+	public static void StartAt(int level, int lives, params float[] records)
+	{
+		Start(Save(level, lives, ServerTime() + 5, records));
+		MAIN.current_time -= MAIN.current_time % MAIN.vitaogni;
+	}
+
+	/// <summary>A start with level n unlocked, then the way a player gets into it.</summary>
+	public static void StartLevel(int n, int lives = 5)
+	{
+		StartAt(n, lives);
+		ToLevel(n);
+	}
+
 	/// <summary>Title, then the map, then level n's preview and PLAy: the way a player gets there.</summary>
 	public static void ToLevel(int n)
 	{
@@ -68,8 +83,7 @@ public static class Game
 	/// <summary>Taps the marker of level n where the screen shows its number.</summary>
 	public static void Marker(int n)
 	{
-		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.FindGameObjectsWithTag("level").First(g => g.name == n.ToString()).transform.position);
-		Play($"tap {p.x:F0} {p.y:F0}");
+		Tap(GameObject.FindGameObjectsWithTag("level").First(g => g.name == n.ToString()).transform);
 	}
 
 	/// <summary>Taps an object where the screen shows it.</summary>

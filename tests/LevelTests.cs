@@ -6,18 +6,12 @@ using Xunit;
 
 public class LevelTests
 {
-	static void ToLevel(int n, int lives = 5)
-	{
-		Game.Start(Game.Save(n, lives, Game.ServerTime() + 5));
-		Game.ToLevel(n);
-	}
-
 	static string Label => string.Join("\n", Game.Screen.Split('\n').Where(l => l.StartsWith("label")));
 
 	[Fact]
 	public void HoldingAStripAimsAndATapShootsABubbleThatBouncesSticksAndSnaps()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		Game.Board((1, -2.4f, 18.9f));
 		Game.Play("hold 500 300 2");
 		Assert.Equal(-77, Mathf.RoundToInt(Angle()));
@@ -47,7 +41,7 @@ public class LevelTests
 	[Fact]
 	public void NextColourIsNeverOneGoneFromTheBoard()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		Game.Board((2, -2.4f, 18.9f), (2, 2.4f, 18.9f));
 		for (int i = 0; i < 6; i++)
 		{
@@ -60,7 +54,7 @@ public class LevelTests
 	[Fact]
 	public void AGroupOfThreePopsAndBubblesCutOffFallAndScore()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		int s = Game.Next(), other = s % 4 + 1;
 		// A straight shot lands left of the bubble above it, at (-0.4, 18.2).
 		Game.Board((other, 2.4f, 18.9f), (other, 0, 18.9f), (other, -0.8f, 18.9f), (other, -1.2f, 18.2f), (other, -1.6f, 17.5f), (other, -2.0f, 16.8f));
@@ -72,7 +66,7 @@ public class LevelTests
 	[Fact]
 	public void TwoOfAColourDoNotPop()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		int s = Game.Next();
 		Game.Board((s, 0, 18.9f), (s % 4 + 1, 2.4f, 18.9f));
 		Game.Play("tap 300 300", "wait 1.5");
@@ -90,7 +84,7 @@ public class LevelTests
 	[Fact]
 	public void ClearingTheLastBubbleWinsKeepsTheRecordAndNextLoadsTheNextLevel()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		ClearWithOneShot();
 		Assert.True(MAIN.won);
 		Assert.StartsWith("face face_", Game.Screen.Split('\n').First(l => l.StartsWith("face")));
@@ -112,7 +106,7 @@ public class LevelTests
 	[Fact]
 	public void TimeMultiplierFallsEveryEightSecondsAndBackGoesToTheMap()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		Game.Play("wait 17");
 		Assert.Equal(8, MAIN.timer_mul);
 		ClearWithOneShot();
@@ -126,7 +120,7 @@ public class LevelTests
 	[Fact]
 	public void NextAfterTheLastLevelGoesToTheMap()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		Engine.LoadScene(MAIN.LAST_LEVEL.ToString());
 		Engine.Run(1);
 		ClearWithOneShot();
@@ -137,7 +131,7 @@ public class LevelTests
 	[Fact]
 	public void ABubbleStuckBelowTwelveLosesALifeAndRetryReloads()
 	{
-		ToLevel(4, 2);
+		Game.StartLevel(4, 2);
 		int s = Game.Next(), other = s % 4 + 1;
 		List<(object, float, float)> column = new List<(object, float, float)>();
 		for (int r = 0; r < 10; r++) column.Add((r % 2 == 0 ? other : other % 4 + 1 == s ? s % 4 + 1 : other % 4 + 1, r % 2 == 0 ? 0 : -0.4f, 18.9f - 0.7f * r));
@@ -158,13 +152,13 @@ public class LevelTests
 	[Fact]
 	public void RetryWithNoLivesLeftOrBackGoesToTheMap()
 	{
-		ToLevel(4, 1);
+		Game.StartLevel(4, 1);
 		Game.Board((1, 0, 11.9f));
 		Game.Play("wait 4");
 		Assert.Equal(0, MAIN.vite);
 		Game.Play("tap 430 376", "wait 1.6");
 		Assert.Equal("map", Application.loadedLevelName);
-		ToLevel(4, 2);
+		Game.StartLevel(4, 2);
 		Game.Board((1, 0, 11.9f));
 		Game.Play("wait 4", "tap 170 376", "wait 1.6");
 		Assert.Equal("map", Application.loadedLevelName);
@@ -173,7 +167,7 @@ public class LevelTests
 	[Fact]
 	public void QuitToMapCostsALifeOrResumes()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		Game.Play("tap 26 752", "wait 0.5");
 		Assert.Contains("Quit to Map?", Label);
 		Assert.True(MAIN.stop);
@@ -193,7 +187,7 @@ public class LevelTests
 	[Fact]
 	public void TutorialWaitsForATapThenShowsTheBubblesOneByOne()
 	{
-		ToLevel(1);
+		Game.StartLevel(1);
 		Assert.Contains("\"Hold the lower corners to aim, tap the middle to shoot\"", Game.Screen);
 		Assert.Empty(Game.Bubbles);
 		Game.Play("wait 2");
@@ -211,7 +205,7 @@ public class LevelTests
 	[Fact]
 	public void MusicFadesInAndOutAndTheRedLineWarnsOfLowBubbles()
 	{
-		ToLevel(4);
+		Game.StartLevel(4);
 		AudioSource music = Game.Find<AudioSource>(a => a.name == "music(Clone)");
 		Assert.True(music.isPlaying);
 		Assert.StartsWith("track_", music.clip.name);
@@ -226,7 +220,7 @@ public class LevelTests
 		ClearWithOneShot();
 		Game.Play("wait 0.2");
 		Assert.True(music.volume < before);
-		ToLevel(5);
+		Game.StartLevel(5);
 		Assert.Equal("level_music", Camera.main.GetComponent<AudioSource>().clip.name);
 		Assert.Empty(Engine.SceneObjects<allmusic>());
 	}

@@ -8,7 +8,7 @@ public class MapTests
 {
 	static void ToMap(int level, int lives, params float[] records)
 	{
-		Game.Start(Game.Save(level, lives, Game.ServerTime() + 5, records));
+		Game.StartAt(level, lives, records);
 		Game.Play("tap 300 300", "wait 1.5");
 		Assert.Equal("map", Application.loadedLevelName);
 	}

@@ -4,12 +4,6 @@ using Xunit;
 
 public class SpecialTests
 {
-	static void ToLevel(int n)
-	{
-		Game.Start(Game.Save(5, 5, Game.ServerTime() + 5));
-		Game.ToLevel(n);
-	}
-
 	static GameObject At(float x, float y) =>
 		Game.Bubbles.FirstOrDefault(g => Vector2.Distance(g.transform.position, new Vector2(x, y)) < 0.1f);
 
@@ -18,7 +12,7 @@ public class SpecialTests
 	[Fact]
 	public void ACoveredBubbleIsNotPoppedByItsGroupButFreedByAClearLanding()
 	{
-		ToLevel(2);
+		Game.StartLevel(2);
 		int s = Game.Next();
 		marble covered = Game.Board((s, 0, 18.9f), (s % 4 + 1, -0.8f, 18.9f), (s % 4 + 1, 2.4f, 18.9f))[0];
 		covered.covered = true;
@@ -35,7 +29,7 @@ public class SpecialTests
 	[Fact]
 	public void AHiddenBubbleShowsWhenAShotLandsByIt()
 	{
-		ToLevel(2);
+		Game.StartLevel(2);
 		int s = Game.Next();
 		Game.Board((s % 4 + 1, 0, 18.9f), (s % 4 + 1, 2.4f, 18.9f))[0].hidden = true;
 		Game.Play("wait 0.5");
@@ -47,7 +41,7 @@ public class SpecialTests
 	[Fact]
 	public void ABombCountsDownPerShotAndAtZeroAddsTwoRows()
 	{
-		ToLevel(2);
+		Game.StartLevel(2);
 		marble bomb = Game.Board((2, 2.4f, 18.9f))[0];
 		bomb.bomb_timer = 3;
 		bomb.bombtext = new GameObject("count").AddComponent<TextMesh>();
@@ -68,7 +62,7 @@ public class SpecialTests
 	[Fact]
 	public void AnExplosiveBubbleTakesTheSameColourAroundIt()
 	{
-		ToLevel(2);
+		Game.StartLevel(2);
 		int s = Game.Next(), other = s % 4 + 1;
 		Game.Board((other, 0, 18.9f), (other, -0.8f, 18.9f), (s, 0.8f, 18.9f), (other, 1.6f, 18.9f), (s, 2.4f, 18.9f))[2].explosive = true;
 		Game.Play("tap 300 300", "wait 2");
@@ -78,7 +72,7 @@ public class SpecialTests
 	[Fact]
 	public void AMagicBubbleTakesEveryBubbleOfTheTouchingColour()
 	{
-		ToLevel(3);
+		Game.StartLevel(3);
 		Game.Board((1, 2.4f, 18.9f));
 		Game.Play("tap 300 300", "wait 2.5");
 		int s = Game.Next(), other = s % 4 + 1;
@@ -90,7 +84,7 @@ public class SpecialTests
 	[Fact]
 	public void GlassIsInvisibleNearNothingAndBreaksOnTheTop()
 	{
-		ToLevel(3);
+		Game.StartLevel(3);
 		marble glass = Game.Find<marble>(m => m.name.StartsWith("marble_glass"));
 		Game.Keep((glass.transform.position.x, glass.transform.position.y), (1.6f, 18.9f));
 		Game.Play("wait 1.5");
@@ -109,7 +103,7 @@ public class SpecialTests
 	[Fact]
 	public void AShotThroughAPortalLeavesFromItsPair()
 	{
-		ToLevel(3);
+		Game.StartLevel(3);
 		Game.Play("hold 100 300 0.52", "tap 300 300");
 		marble shot = MAIN.lastlaunched.GetComponent<marble>();
 		Vector2 from = shot.move_direction;
@@ -121,7 +115,7 @@ public class SpecialTests
 	[Fact]
 	public void NeedNotClearStabAndDestroyUnderBubbles()
 	{
-		ToLevel(3);
+		Game.StartLevel(3);
 		Game.Board((1, 2.4f, 18.9f), ("2_stab", -2.4f, 16.1f), (3, -2.0f, 15.4f), (4, 2.0f, 15.4f), ("4_destroyunder", -0.8f, 11.9f));
 		Game.Play("tap 300 300", "wait 2");
 		Assert.NotNull(At(-2.4f, 16.1f));
@@ -137,7 +131,7 @@ public class SpecialTests
 	[Fact]
 	public void EveryFifthShotARowRisesAndTheHelperSlidesInTwoShotsBefore()
 	{
-		ToLevel(2);
+		Game.StartLevel(2);
 		Transform helper = Game.Find<SpriteRenderer>(r => r.name == "helper").transform;
 		Game.Board((1, 2.4f, 18.9f), (2, 1.6f, 18.9f));
 		for (int i = 0; i < 3; i++) Game.Play("tap 300 300", "wait 1.2");
@@ -154,7 +148,7 @@ public class SpecialTests
 	[Fact]
 	public void AfterStartAbbassaShotsTheBoardDropsEveryAbbFreqShotAndTheTopShakesBefore()
 	{
-		ToLevel(3);
+		Game.StartLevel(3);
 		Transform top = GameObject.FindWithTag("solid").transform, bar = GameObject.FindWithTag("toppf_visual").transform;
 		Game.Board((1, 2.4f, 18.9f), (2, 1.6f, 18.9f));
 		Game.Play("tap 300 300", "wait 2.5", "tap 300 300", "wait 1.5");
@@ -176,7 +170,7 @@ public class SpecialTests
 	[Fact]
 	public void TheBossFrownsBurstsRowsThrowsFallenBubblesBackAndSmilesOnAWin()
 	{
-		ToLevel(5);
+		Game.StartLevel(5);
 		SpriteRenderer face = Game.Find<SpriteRenderer>(r => r.name == "boss");
 		Assert.Equal("boss_2", face.sprite.name);
 		Game.Play("wait 4.5");

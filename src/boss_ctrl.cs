@@ -181,7 +181,7 @@ public class boss_ctrl : MonoBehaviour {
 	public IEnumerator bomb_explode () {
 		while ( true ) {
 			bool wait = false;
-			while ( MAIN.entry_lines > 0 ) {
+			while ( MAIN.entry_lines > 0 && marbles_throw.Length > 0 ) {
 				wait = true;
 				MAIN.launched = true;
 				for ( int i=0; i<7; i++ ) {

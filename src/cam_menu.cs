@@ -57,7 +57,7 @@ public class cam_menu : MonoBehaviour {
 			else transform.Translate(0,0.001f,0);
 			if ( ypos > MAIN.map_max_y - movey ) {
 				if ( Mathf.Abs(movey) > 0 ) movey *= -0.1f;
-				transform.position = Vector3.Lerp(transform.position, new Vector3(0,MAIN.map_max_y-0.05f,0),Time.deltaTime*5);
+				transform.position = Vector3.Lerp(transform.position, new Vector3(0,MAIN.map_max_y-0.05f,-10),Time.deltaTime*5);
 			}
 			movey = Mathf.Lerp(movey,0,4*Time.deltaTime);
 		}

@@ -12,13 +12,13 @@ public class fixed_pos : MonoBehaviour {
 		
 		if (coo == "x"){
 			// Scales positions set up for a 600-wide layout to the current screen width; the y
-			// case also divides width, by the 1024 reference.
+			// case scales a 1024-high layout to the screen height.
 			float offset = Screen.width / (MAIN.todpi(rx) * 1.0f);
 			p.x = p.x * offset;
 		}
 		
 		if (coo == "y"){
-			float offset = Screen.width / (MAIN.todpi(ry) * 1.0f);
+			float offset = Screen.height / (MAIN.todpi(ry) * 1.0f);
 			p.y = p.y * offset;
 		}
 

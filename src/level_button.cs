@@ -123,7 +123,7 @@ public class level_button : MonoBehaviour {
 							Color c=sr.color;
 							// Bottom band mirrors the top one, fading to 0 at height/10 above the
 							// bottom edge.
-							c.a=1f-((screenPosition.y-(Screen.height-(Screen.height/10))+Screen.height/8)/(Screen.height/10))-menoa-forcea;
+							c.a=1f-((screenPosition.y-(Screen.height-(Screen.height/10))+Screen.height/8)/(Screen.height/8))-menoa-forcea;
 				
 							textmesh.color=new Color(0f,0f,0f,c.a);
 							sr.color=c;

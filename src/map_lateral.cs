@@ -148,9 +148,8 @@ public class map_lateral : MonoBehaviour {
 			else
 			if (action=="records") 
 			{
-				// Drags only count between the side borders. The right limit uses Screen.height,
-				// not width.
-				if (Input.touchCount>0 && mb.x>border && mb.x<Screen.height-border*2)
+				// Drags only count between the side borders.
+				if (Input.touchCount>0 && mb.x>border && mb.x<Screen.width-border)
 				{
 					if (Input.GetTouch(0).phase!=TouchPhase.Ended)
 						movey=Input.GetTouch(0).deltaPosition.y*12f;
@@ -185,7 +184,7 @@ public class map_lateral : MonoBehaviour {
 				if (MAIN.n_achiv>0)
 				{
 					if (noachi)noachi.SetActive(false);
-					if (Input.touchCount>0 && mb.x>border && mb.x<Screen.height-border*2)
+					if (Input.touchCount>0 && mb.x>border && mb.x<Screen.width-border)
 					{
 						if (Input.GetTouch(0).phase!=TouchPhase.Ended)
 							movey=Input.GetTouch(0).deltaPosition.y/10f;

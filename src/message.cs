@@ -125,9 +125,9 @@ public class message : MonoBehaviour {
 			if (action == "clicktolevel"){
 				Vector2 tap = Input.mousePosition;
 				tap.y = Screen.height - tap.y;
-				// A tap outside the preview panel closes it and gives back map scrolling instead
-				// of loading the level.
-				if (tap.y > (Screen.height /2) - tsy/2 && tap.y < (Screen.height /2) + tsy/2 && tap.x > 50 && tap.x < (Screen.width) - 100){
+				// A tap outside the preview panel, or any tap when there is no target level, closes
+				// it and gives back map scrolling instead of loading the level.
+				if (to_level != "-1" && tap.y > (Screen.height /2) - tsy/2 && tap.y < (Screen.height /2) + tsy/2 && tap.x > 50 && tap.x < (Screen.width) - 50){
 					closing = 1;
 					Invoke("tolevel", 1.0f);
 				}else{

@@ -24,7 +24,7 @@ public class ph_slider : MonoBehaviour {
 		if (action == "volume"){
 			// The label shows the value from before this drag step, so it trails by one event.
 			tmesh.text = "VoLUME: " + (Mathf.RoundToInt(MAIN.volume *100)).ToString() + "%";
-			if (pos.x > border && pos.x < Screen.height - (border * 2)){
+			if (pos.x > border && pos.x < Screen.width){
 				// Maps the drag from the left margin across the width to 0..1 before clamping.
 				MAIN.volume = (pos.x - border) / (Screen.width - (border * 2));
 			}
@@ -34,7 +34,7 @@ public class ph_slider : MonoBehaviour {
 		
 		if (action == "sens"){
 			tmesh.text = "SENSIBILITy: " + (Mathf.RoundToInt(MAIN.sensibility *100)).ToString() + "%";
-			if (pos.x > border && pos.x < Screen.height - (border * 2)){
+			if (pos.x > border && pos.x < Screen.width){
 				// Uses two thirds of the width as span, then is clamped to 0.5..2.
 				MAIN.sensibility = (pos.x - border) / ((Screen.width/1.5f) - (border * 2));
 			}		

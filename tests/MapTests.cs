@@ -51,6 +51,7 @@ public class MapTests
 		for (int i = 0; i < 60; i++) Game.Play("drag 300 0 300 1000 0.1");
 		Game.Play("wait 3");
 		Assert.InRange(Camera.main.transform.position.y, 14.7f, 20);
+		Assert.Equal(-10, Camera.main.transform.position.z);
 	}
 
 	[Fact]
@@ -95,6 +96,15 @@ public class MapTests
 		Game.Restart();
 		Assert.Equal(0.75f, AudioListener.volume, 3);
 		Assert.Equal(0.5f, MAIN.sensibility, 3);
+
+		// On a landscape screen the sliders span the width too.
+		ToMap(1, 5);
+		Screen.width = 1024;
+		Screen.height = 600;
+		Game.Tap(Tab("settings"));
+		Game.Play("wait 0.5", "drag 400 352 800 352 1", "drag 400 292 800 292 1");
+		Assert.Equal(630 / 684f, MAIN.volume, 3);
+		Assert.Equal(630 / (1024 / 1.5f - 340), MAIN.sensibility, 3);
 	}
 
 	[Fact]

@@ -55,10 +55,12 @@ public static class Game
 	public static long ServerTime() =>
 		DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-	/// <summary>A start with that level unlocked and those lives; the clock is set back to the start
-	/// of a life's period, so no life comes from the countdown while a test runs.</summary>
+	/// <summary>A start with that level unlocked and those lives, clear of the end of a life's period;
+	/// the clock is then set back to the period's start, so no life comes from the countdown while a
+	/// test runs.</summary>
 	public static void StartAt(int level, int lives, params float[] records)
 	{
+		while (ServerTime() % 600 > 590) System.Threading.Thread.Sleep(500);
 		Start(Save(level, lives, ServerTime() + 5, records));
 		MAIN.current_time -= MAIN.current_time % MAIN.vitaogni;
 	}

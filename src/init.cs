@@ -28,7 +28,7 @@ public class init : MonoBehaviour {
 			while ( MAIN.load_finish == false ) yield return new WaitForEndOfFrame();
 			int servertime = int.Parse(t.text);
 			//these are the numbers of pack which you got while you weren't playing
-			int primavita = Mathf.RoundToInt( MAIN.vitaogni - MAIN.current_time%MAIN.vitaogni );
+			int primavita = MAIN.vitaogni - MAIN.current_time%MAIN.vitaogni;
 			int difftime = servertime - MAIN.current_time; //time passed since you last quit game
 			int premmills = 0;
 			if ( difftime >= primavita ) {
@@ -37,7 +37,7 @@ public class init : MonoBehaviour {
 			}
 			// Remaining time earns one life per full vitaogni period; e.g. 1700 elapsed gives 1 +
 			// 1200/600 = 3.
-			premmills += Mathf.FloorToInt( difftime/MAIN.vitaogni );
+			premmills += difftime/MAIN.vitaogni;
 			string path = MAIN.cheatpath;
 			//loss of a mil
 			if ( File.Exists(path) ) {

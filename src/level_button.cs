@@ -93,13 +93,13 @@ public class level_button : MonoBehaviour {
 			// the screen checks.
 			transform.Translate(new Vector3(Mathf.Sin(aaa)*4.5f,Mathf.Cos(aaa),0f)*(Time.deltaTime/100));
 		
-			Vector2 camov = (Vector2)Camera.main.transform.position;	
+			Vector2 camov = Camera.main.transform.position;	
 			
 			// Only markers within 10 units of the camera in height are faded or tested for taps.
 			if (mypos.y>=camov.y-10f && mypos.y<=camov.y+10)
 			{
 
-						Vector2 screenPosition = (Vector2)Camera.main.WorldToScreenPoint(new Vector3(mypos.x,mypos.y,9f));
+						Vector2 screenPosition = Camera.main.WorldToScreenPoint(new Vector3(mypos.x,mypos.y,9f));
 						// Flipped so y runs from the top down, the same as the flipped mouse
 						// position below.
 						screenPosition.y=Screen.height-screenPosition.y;

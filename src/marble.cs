@@ -313,7 +313,7 @@ public class marble : MonoBehaviour
 		{
 			if(!md_placeholder)
 			{
-				Vector2 testpos = (Vector2)t.position;
+				Vector2 testpos = t.position;
 				Collider2D[] colls = Physics2D.OverlapPointAll(testpos);
 				
 				string colorcols = string.Empty;
@@ -346,7 +346,7 @@ public class marble : MonoBehaviour
 			}
 			else
 			{
-				Vector2 testpos = (Vector2)t.position;
+				Vector2 testpos = t.position;
 				Collider2D[] colls = Physics2D.OverlapPointAll(testpos);
 				
 				if(colls.Length < 2)
@@ -557,7 +557,7 @@ public class marble : MonoBehaviour
 	#region Sub functions
 	void align(Collision2D b, bool istop)
 	{
-		Vector2 align = (Vector2)transform.position;
+		Vector2 align = transform.position;
 		float x_align = align.x;
 		// y snaps to the 0.7 row pitch. Example: y 13.9 gives round(19.857)=20, so 14.0. Anything
 		// above 19 is pushed one row down to stay under the top.
@@ -685,7 +685,7 @@ public class marble : MonoBehaviour
 
 	void doublecheck()
 	{
-		Vector2 align = (Vector2)transform.position;
+		Vector2 align = transform.position;
 		align.y = Mathf.RoundToInt(align.y / 0.7f) * 0.7f;
 		// Even rows snap x to 0.4 steps and odd rows to 0.8 steps, so neighbouring rows sit half a
 		// bubble apart; y always snaps to the 0.7 row pitch.
@@ -706,7 +706,7 @@ public class marble : MonoBehaviour
 	{
 		if(!explode_after) return;
 
-		Vector2 align = (Vector2)transform.position;
+		Vector2 align = transform.position;
 		if(!base.name.Contains("notr"))
 		{
 			if(!MAIN.puzzlebubble)

@@ -310,7 +310,7 @@ public class motor : MonoBehaviour {
 		Collider2D[] hitColliders = Physics2D.OverlapCircleAll(B.transform.position, MAIN.diam/1.5f);
 		int i = 0;
 		while (i < hitColliders.Length) {
-			GameObject bb = (GameObject)hitColliders[i].gameObject;
+			GameObject bb = hitColliders[i].gameObject;
 			if(bb!=B){
 				if(bb.tag=="marble"){
 					

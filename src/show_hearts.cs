@@ -27,7 +27,7 @@ public class show_hearts : MonoBehaviour {
 		}
 
 		// Seconds until the next life: with vitaogni 600 and current_time 1250, 600 - 50 = 550.
-		int timessed = Mathf.RoundToInt((float)(MAIN.vitaogni - (MAIN.current_time % MAIN.vitaogni)));
+		int timessed = MAIN.vitaogni - (MAIN.current_time % MAIN.vitaogni);
 		
 		if (MAIN.vite < 5){
 			text.text = MAIN.timerformat(timessed);

@@ -27,7 +27,7 @@ public class timer : MonoBehaviour {
 		}
 
         // Seconds left until the next life; e.g. vitaogni 60 and time 119 give 1.
-        int s = Mathf.RoundToInt(MAIN.vitaogni - (MAIN.current_time % MAIN.vitaogni));
+        int s = MAIN.vitaogni - (MAIN.current_time % MAIN.vitaogni);
 
         if (s <= 1 && !upd) {
 

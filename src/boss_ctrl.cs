@@ -151,8 +151,7 @@ public class boss_ctrl : MonoBehaviour {
 			for ( int i=0; i<7; i++ ) {
 				if ( Random.Range(0.0f,1.0f) > inst_chance ) continue;
 				lcd ++;
-				GameObject g;
-				g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
+				GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
 				marble mm = g.GetComponent<marble>();
 				mm.status = "launch";
 				mm.herefrombeginning = false;
@@ -165,8 +164,7 @@ public class boss_ctrl : MonoBehaviour {
 				Rigidbody2D rg = mm.GetComponent<Rigidbody2D>();
 				rg.isKinematic = false;
 				rg.gravityScale = 0;
-				Vector2 movedir = new Vector2( 0.0f,1.0f );
-				mm.move_direction = movedir;
+				mm.move_direction = new Vector2( 0.0f,1.0f );
 			}
 		}
 		// Blocks the player's next shot only if at least one marble was actually thrown.
@@ -185,8 +183,7 @@ public class boss_ctrl : MonoBehaviour {
 				wait = true;
 				MAIN.launched = true;
 				for ( int i=0; i<7; i++ ) {
-					GameObject g;
-					g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
+					GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
 					marble mm = g.GetComponent<marble>();
 					mm.status = "launch";
 					mm.herefrombeginning = false;
@@ -195,8 +192,7 @@ public class boss_ctrl : MonoBehaviour {
 					Rigidbody2D rg = mm.GetComponent<Rigidbody2D>();
 					rg.isKinematic = false;
 					rg.gravityScale = 0;
-					Vector2 movedir = new Vector2( 0.0f,1.0f );
-					mm.move_direction = movedir;
+					mm.move_direction = new Vector2( 0.0f,1.0f );
 				}
 				MAIN.entry_lines -= 1;
 				AudioSource.PlayClipAtPoint (pup,Vector3.zero);
@@ -224,8 +220,7 @@ public class boss_ctrl : MonoBehaviour {
 		Rigidbody2D rg = mm.GetComponent<Rigidbody2D>();
 		rg.isKinematic = false;
 		rg.gravityScale = 0;
-		Vector2 movedir = new Vector2( 0.0f,1.0f );
-		mm.move_direction = movedir;
+		mm.move_direction = new Vector2( 0.0f,1.0f );
 	}
 	
 	void ico_norm () {

@@ -84,8 +84,7 @@ public class cannon : MonoBehaviour {
 							Rigidbody2D rg = m.GetComponent<Rigidbody2D>();
 							rg.isKinematic = false;
 							rg.gravityScale = 0;
-							Vector2 movedir = new Vector2( Mathf.Cos(angle),Mathf.Sin(angle) );
-							m.move_direction = movedir;
+							m.move_direction = new Vector2( Mathf.Cos(angle),Mathf.Sin(angle) );
 							MAIN.launched = true;
 							AudioSource.PlayClipAtPoint (shoot,Vector3.zero);
 							MAIN.tiro_n ++;

@@ -326,8 +326,7 @@ public class marble : MonoBehaviour
 					{
 						if(colls[i].tag == "marble")
 						{
-							string get = colls[i].name.Replace("marble_", string.Empty);
-							colorcols += get;	
+							colorcols += colls[i].name.Replace("marble_", string.Empty);
 						}
 					}
 					

@@ -242,10 +242,9 @@ public class message : MonoBehaviour {
 		}else
 		if (action == "clicktolevel"){
 			GUI.skin.label.fontSize = Mathf.RoundToInt(fs*0.7f);
-			int fs_rec = GUI.skin.label.fontSize;
 			// The best score is drawn at about three quarters of the label size, e.g. 45 becomes
 			// 35.
-			int fs_rec_value = Mathf.RoundToInt(fs_rec / 1.3f);
+			int fs_rec_value = Mathf.RoundToInt(GUI.skin.label.fontSize / 1.3f);
 			string messaggetto = mex;
 			if (to_level != "-1"){
 				int ll = int.Parse(to_level);

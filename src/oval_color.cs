@@ -20,13 +20,9 @@ public class oval_color : MonoBehaviour {
 		
 		// Colour cycles with height; alpha stays at most about 1/6.
 		float delta = t.y / 5;
-		float r;
-		float g;
-		float b = 0;
-		
-		r = Mathf.Sin(delta);
-		g = Mathf.Cos(delta);
-		b = (Mathf.Sin(delta) + Mathf.Cos(delta)) / 2;
+		float r = Mathf.Sin(delta);
+		float g = Mathf.Cos(delta);
+		float b = (Mathf.Sin(delta) + Mathf.Cos(delta)) / 2;
 		
 		sr.color = new Color(r, g, b, Mathf.Abs(r + g - b) / 12);
 	}

@@ -142,7 +142,7 @@ public class boss_ctrl : MonoBehaviour {
 	/// 0.8 apart.
 	/// </summary>
 	IEnumerator en () {
-		int lcd = 0;
+		int thrown = 0;
 		yield return new WaitForSeconds(0.1f);
 		while ( MAIN.wait_boss ) yield return new WaitForEndOfFrame();
 		while ( MAIN.check_stab ) yield return new WaitForEndOfFrame();
@@ -150,7 +150,7 @@ public class boss_ctrl : MonoBehaviour {
 		if ( !MAIN.won && !MAIN.lost ) {
 			for ( int i=0; i<7; i++ ) {
 				if ( Random.Range(0.0f,1.0f) > inst_chance ) continue;
-				lcd ++;
+				thrown ++;
 				GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
 				marble mm = g.GetComponent<marble>();
 				mm.status = "launch";
@@ -168,7 +168,7 @@ public class boss_ctrl : MonoBehaviour {
 			}
 		}
 		// Blocks the player's next shot only if at least one marble was actually thrown.
-		if ( lcd > 0 ) MAIN.launched = true;
+		if ( thrown > 0 ) MAIN.launched = true;
 		end_the_loop -= 1;
 	}
 	

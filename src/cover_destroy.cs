@@ -4,7 +4,7 @@ public class cover_destroy : MonoBehaviour {
 	
 	private SpriteRenderer sr;
 	public float dirx = 0.2f;
-	private float aa = 1;
+	private float alpha = 1;
 
 	void Start () {
 		sr = GetComponent<SpriteRenderer>();
@@ -12,10 +12,10 @@ public class cover_destroy : MonoBehaviour {
 	
 	void Update () {
 		transform.Translate(dirx*Time.deltaTime, 0, 0);
-		aa = aa - Time.deltaTime;
+		alpha = alpha - Time.deltaTime;
 		// Alpha starts at 1 and drops by 1 per second, so the object is gone after about a second.
-		sr.color = new Color(1,1,1,aa);
-		if (aa <= 0){
+		sr.color = new Color(1,1,1,alpha);
+		if (alpha <= 0){
 			Destroy(gameObject, 0);
 		}
 	}

@@ -27,24 +27,24 @@ public class init : MonoBehaviour {
 			yield return t;
 			while ( MAIN.load_finish == false ) yield return new WaitForEndOfFrame();
 			int servertime = int.Parse(t.text);
-			//these are the numbers of pack which you got while you weren't playing
+			//these are the lives which you got while you weren't playing
 			int primavita = MAIN.vitaogni - MAIN.current_time%MAIN.vitaogni;
 			int difftime = servertime - MAIN.current_time; //time passed since you last quit game
-			int premmills = 0;
+			int new_lives = 0;
 			if ( difftime >= primavita ) {
-				premmills ++;
+				new_lives ++;
 				difftime -= primavita;
 			}
 			// Remaining time earns one life per full vitaogni period; e.g. 1700 elapsed gives 1 +
 			// 1200/600 = 3.
-			premmills += difftime/MAIN.vitaogni;
+			new_lives += difftime/MAIN.vitaogni;
 			string path = MAIN.cheatpath;
-			//loss of a mil
+			//loss of a life
 			if ( File.Exists(path) ) {
-				premmills -= 1;
+				new_lives -= 1;
 				File.Delete(path);
 			}
-			MAIN.vite += premmills;
+			MAIN.vite += new_lives;
 			// Lives stay between 0 and 5 even after the penalty.
 			MAIN.vite = Mathf.Clamp(MAIN.vite,0,5);
 			MAIN.current_time = servertime;

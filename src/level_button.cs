@@ -12,12 +12,12 @@ public class level_button : MonoBehaviour {
 	private Color c;
 	public GameObject mess;
 	private SpriteRenderer sr;
-	private SpriteRenderer sr2;
+	private SpriteRenderer sr_shad;
 	private SpriteRenderer sr3;
-	private SpriteRenderer sr4;
+	private SpriteRenderer sr_skull;
 	private float menoa = 0f;
-	private float aaa;
-	private string dp = "";
+	private float drift_angle;
+	private string pressed = "";
 	private float forcea;
 
 
@@ -26,7 +26,7 @@ public class level_button : MonoBehaviour {
 		name=to_level;
 		mypos=transform.position;
 		
-		aaa=Random.Range(0f,360f);
+		drift_angle=Random.Range(0f,360f);
 		
 		sr=GetComponent<SpriteRenderer>();
 		
@@ -38,15 +38,15 @@ public class level_button : MonoBehaviour {
 			menoa=0.75f;
 		}
 			
-		foreach(Transform child2 in transform)
+		foreach(Transform child in transform)
 		{
-			if (child2.name=="shad")
+			if (child.name=="shad")
 			{
-				sr2=child2.GetComponent<SpriteRenderer>();
+				sr_shad=child.GetComponent<SpriteRenderer>();
 			}
-			if (child2.name=="skull")
+			if (child.name=="skull")
 			{
-				sr4=child2.GetComponent<SpriteRenderer>();
+				sr_skull=child.GetComponent<SpriteRenderer>();
 			}
 		}
 		
@@ -60,7 +60,7 @@ public class level_button : MonoBehaviour {
 			}	
 			else
 			{
-				if (sr4)
+				if (sr_skull)
 				{
 					textmesh.text="";
 				}
@@ -82,7 +82,7 @@ public class level_button : MonoBehaviour {
 		// Drift, fading and taps run only while no side panel is open.
 		if (MAIN.action_selected=="")
 		{
-			aaa+=Time.deltaTime/2f;
+			drift_angle+=Time.deltaTime/2f;
 			
 			if (forcea>0f)
 			{
@@ -91,7 +91,7 @@ public class level_button : MonoBehaviour {
 
 			// The offset adds up each frame and is never reset; mypos keeps the start point for
 			// the screen checks.
-			transform.Translate(new Vector3(Mathf.Sin(aaa)*4.5f,Mathf.Cos(aaa),0f)*(Time.deltaTime/100));
+			transform.Translate(new Vector3(Mathf.Sin(drift_angle)*4.5f,Mathf.Cos(drift_angle),0f)*(Time.deltaTime/100));
 		
 			Vector2 camov = Camera.main.transform.position;	
 			
@@ -113,8 +113,8 @@ public class level_button : MonoBehaviour {
 				
 							textmesh.color=new Color(0f,0f,0f,c.a);
 							sr.color=c;
-							sr2.color=new Color(0f,0f,0f,c.a/2.8f);
-							if (sr4)sr4.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);
+							sr_shad.color=new Color(0f,0f,0f,c.a/2.8f);
+							if (sr_skull)sr_skull.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);
 				
 						}
 						else
@@ -127,8 +127,8 @@ public class level_button : MonoBehaviour {
 				
 							textmesh.color=new Color(0f,0f,0f,c.a);
 							sr.color=c;
-							sr2.color=new Color(0f,0f,0f,c.a/2.8f);
-							if (sr4)sr4.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);
+							sr_shad.color=new Color(0f,0f,0f,c.a/2.8f);
+							if (sr_skull)sr_skull.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);
 				
 						}
 						else
@@ -138,8 +138,8 @@ public class level_button : MonoBehaviour {
 							
 							textmesh.color=new Color(0f,0f,0f,c.a);
 							sr.color=c;
-							sr2.color=new Color(0f,0f,0f,c.a/2.8f);	
-							if (sr4)sr4.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);
+							sr_shad.color=new Color(0f,0f,0f,c.a/2.8f);	
+							if (sr_skull)sr_skull.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);
 						}
 						
 				if (Input.GetMouseButtonDown(0))
@@ -151,7 +151,7 @@ public class level_button : MonoBehaviour {
 							{
 								// The press is remembered so a release only counts when the press
 								// started on the same marker.
-								dp=to_level;
+								pressed=to_level;
 							}
 			
 				}
@@ -167,12 +167,12 @@ public class level_button : MonoBehaviour {
 							
 						if (dis<40f)
 						{
-							if (dp==to_level) 
+							if (pressed==to_level) 
 							{
-								int ic=int.Parse(to_level);
-								if (MAIN.current_level>=ic)
+								int lv=int.Parse(to_level);
+								if (MAIN.current_level>=lv)
 								{
-									if (ic<=MAIN.LAST_LEVEL)
+									if (lv<=MAIN.LAST_LEVEL)
 									if (MAIN.vite>0)
 									{						
 										// Markers that are nearly faded out, at the edge or
@@ -185,13 +185,13 @@ public class level_button : MonoBehaviour {
 												// back to it after the level.
 												MAIN.curr_map_y=Camera.main.transform.position.y;
 												MAIN.viewing_level=true;
-												GameObject tpl1=(GameObject)Instantiate(mess,Vector3.zero,Quaternion.identity);
-												message t2s=tpl1.GetComponent<message>();
-												t2s.mex="Level "+to_level+"\n@record\n\nPLAy";
-												t2s.action="clicktolevel";
-												t2s.appare=true;
-												t2s.hei=7;
-												t2s.to_level=to_level;
+												GameObject m=(GameObject)Instantiate(mess,Vector3.zero,Quaternion.identity);
+												message me=m.GetComponent<message>();
+												me.mex="Level "+to_level+"\n@record\n\nPLAy";
+												me.action="clicktolevel";
+												me.appare=true;
+												me.hei=7;
+												me.to_level=to_level;
 												Camera.main.GetComponent<cam_menu>().stop_scroll=true;
 											}
 										}
@@ -200,7 +200,7 @@ public class level_button : MonoBehaviour {
 							}
 						}
 						
-						dp="";
+						pressed="";
 					}
 				}
 			}
@@ -218,8 +218,8 @@ public class level_button : MonoBehaviour {
 						forcea=1-c.a;
 						textmesh.color=new Color(0f,0f,0f,c.a);
 						sr.color=c;
-						sr2.color=new Color(0f,0f,0f,c.a/2.8f);	
-						if (sr4)sr4.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);			
+						sr_shad.color=new Color(0f,0f,0f,c.a/2.8f);	
+						if (sr_skull)sr_skull.color=new Color(0.35f,0.35f,0.35f,c.a/2.8f);			
 
 		}
 	}

@@ -305,7 +305,7 @@ public class map_lateral : MonoBehaviour {
 				
 				if (mm>=1f) continue;
 				
-				float m1=(float)MAIN.records[i];
+				float record=(float)MAIN.records[i];
 				
 				// The icon tint comes only from the row index, so each row keeps its color while
 				// scrolling.
@@ -323,7 +323,7 @@ public class map_lateral : MonoBehaviour {
 				GUI.color=new Color(0.3f,0.3f,0.3f,1f-(mm*1.9f));
 				
 				
-				GUI.Label(new Rect(border*1.5f+fs*3,startY*1.2f+(i*(fs*2.5f))-scrollpos.y,Screen.width-border*3f,fs*2),MAIN.migliaia(m1.ToString("f0")));
+				GUI.Label(new Rect(border*1.5f+fs*3,startY*1.2f+(i*(fs*2.5f))-scrollpos.y,Screen.width-border*3f,fs*2),MAIN.migliaia(record.ToString("f0")));
 			
 			}
 			}

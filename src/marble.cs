@@ -42,7 +42,7 @@ public class marble : MonoBehaviour
 	Vector3 fscale = Vector3.zero;
 	GameObject md_placeholder;
 	GameObject o_cover;
-	float aav;
+	float alpha;
 	bool must_decrease;
 	bool falled;
 	int otiro;
@@ -217,16 +217,16 @@ public class marble : MonoBehaviour
 
 			if(c > 0)
 			{
-				if(aav < 1) 
-					aav += Time.deltaTime;
+				if(alpha < 1) 
+					alpha += Time.deltaTime;
 			}
 			if(c == 0)
 			{
-				if(aav > 0) 
-					aav -= Time.deltaTime;
+				if(alpha > 0) 
+					alpha -= Time.deltaTime;
 			}
 			
-			sr.color = new Color(1, 1, 1, aav);
+			sr.color = new Color(1, 1, 1, alpha);
 		}
 
 		if(bombtext )
@@ -742,12 +742,12 @@ public class marble : MonoBehaviour
 			{
 				for(int i = 0; i < chain.Count; i++)
 				{
-					GameObject idx = (GameObject)chain[i];
-					marble cscr = idx.GetComponent<marble>();
+					GameObject member = (GameObject)chain[i];
+					marble cscr = member.GetComponent<marble>();
 					
 					if(cscr.explosive)
 					{
-						Collider2D[] cls = Physics2D.OverlapCircleAll(idx.transform.position, diam * 2.2f);
+						Collider2D[] cls = Physics2D.OverlapCircleAll(member.transform.position, diam * 2.2f);
 						for(int c = 0; c < cls.Length; c++)
 						{
 							GameObject go = cls[c].gameObject;

@@ -59,15 +59,15 @@ public class message : MonoBehaviour {
 				tap.y = Screen.height - tap.y;
 				// Button rects must match the ones drawn in OnGUI, below the panel and a third of
 				// its height tall.
-				Rect retryb = new Rect(50, (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
-				Rect quitb = new Rect((Screen.width / 2 + 10), (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
-				if (tap.x > quitb.x && tap.y > quitb.y && tap.x < quitb.x+quitb.width && tap.y < quitb.y+quitb.height){
+				Rect backb = new Rect(50, (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
+				Rect retryb = new Rect((Screen.width / 2 + 10), (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
+				if (tap.x > retryb.x && tap.y > retryb.y && tap.x < retryb.x+retryb.width && tap.y < retryb.y+retryb.height){
 					closing = 1;
 					Invoke("reload_lev", 1.0f);
 				}
 				// The left button saves and goes to the map; the right one reloads the level after
 				// the close animation.
-				if (tap.x > retryb.x && tap.y > retryb.y && tap.x < retryb.x+retryb.width && tap.y < retryb.y+retryb.height){
+				if (tap.x > backb.x && tap.y > backb.y && tap.x < backb.x+backb.width && tap.y < backb.y+backb.height){
 					closing = 1;
 					MAIN.SAVEDATA();
 					Invoke("to_map", 1.0f);
@@ -86,14 +86,14 @@ public class message : MonoBehaviour {
 			
 				Vector2 tap = Input.mousePosition;
 				tap.y = Screen.height - tap.y;
-				Rect phb = new Rect(50, (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
-				Rect gb = new Rect((Screen.width / 2 + 10), (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
-				if (tap.x > gb.x && tap.y > gb.y && tap.x < gb.x+gb.width && tap.y < gb.y+gb.height){
+				Rect backb = new Rect(50, (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
+				Rect nextb = new Rect((Screen.width / 2 + 10), (Screen.height / 2 + tsy/2) , (Screen.width / 2 - 60), tsy/3);
+				if (tap.x > nextb.x && tap.y > nextb.y && tap.x < nextb.x+nextb.width && tap.y < nextb.y+nextb.height){
 					closing = 1;
 					MAIN.SAVEDATA();
 					Invoke("next_lev", 1.0f);
 				}
-				if (tap.x > phb.x && tap.y > phb.y && tap.x < phb.x+phb.width && tap.y < phb.y+phb.height){
+				if (tap.x > backb.x && tap.y > backb.y && tap.x < backb.x+backb.width && tap.y < backb.y+backb.height){
 					closing = 1;
 					MAIN.SAVEDATA();
 					Invoke("to_map", 1.0f);

@@ -74,8 +74,8 @@ public class motor : MonoBehaviour {
 		if (lln % 5 != 0) {
 			GameObject m = (GameObject)Resources.Load ("music");
 
-			GameObject oo = (GameObject)Instantiate (m, Vector3.zero, Quaternion.identity);
-			thisau = oo.GetComponent<AudioSource> ();
+			GameObject music = (GameObject)Instantiate (m, Vector3.zero, Quaternion.identity);
+			thisau = music.GetComponent<AudioSource> ();
 			thisau.volume = 0;
 		} else {
 			thisau = GetComponent<AudioSource>();

@@ -3,13 +3,13 @@ using UnityEngine;
 public class oval_color : MonoBehaviour {
 	
 	private Vector2 p;
-	private float r;
+	private float rate;
 	private SpriteRenderer sr;
 
 	void Start () {
 		p = transform.position;
 		// A random rate per object so neighbouring ovals sway out of step.
-		r = Random.Range(1.0f, 1.2f);
+		rate = Random.Range(1.0f, 1.2f);
 		sr = GetComponent<SpriteRenderer>();
 	}
 	
@@ -30,7 +30,7 @@ public class oval_color : MonoBehaviour {
 	
 	float posx_offset (){
 		// Sideways sway of up to half a unit, driven by camera height and this object's height.
-		return (Mathf.Sin((Camera.main.transform.position.y / 12) + ((transform.position.y/2) * r))/2);
+		return (Mathf.Sin((Camera.main.transform.position.y / 12) + ((transform.position.y/2) * rate))/2);
 	}
 	
 	

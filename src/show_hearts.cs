@@ -27,16 +27,16 @@ public class show_hearts : MonoBehaviour {
 		}
 
 		// Seconds until the next life: with vitaogni 600 and current_time 1250, 600 - 50 = 550.
-		int timessed = MAIN.vitaogni - (MAIN.current_time % MAIN.vitaogni);
+		int seconds_left = MAIN.vitaogni - (MAIN.current_time % MAIN.vitaogni);
 		
 		if (MAIN.vite < 5){
-			text.text = MAIN.timerformat(timessed);
+			text.text = MAIN.timerformat(seconds_left);
 		}else{
 			text.text = string.Empty;
 		}
 		
 		// upd keeps the countdown's last second from queuing more than one life.
-		if (timessed <= 1 && !upd){
+		if (seconds_left <= 1 && !upd){
 			upd = true;
 			Invoke ("addv", 1.1f);
 		}
@@ -64,12 +64,12 @@ public class show_hearts : MonoBehaviour {
 				GameObject h = (GameObject)Instantiate (hea_full, pos + new Vector2(step*(i-1), 0), Quaternion.identity);
 				h.transform.parent = transform;
 				H[i-1] = h;
-				StartCoroutine (cr(h));
+				StartCoroutine (pop_in(h));
 			} else {
 				GameObject h = (GameObject)Instantiate (hea_empty, pos + new Vector2(step*(i-1), 0), Quaternion.identity);
 				h.transform.parent = transform;
 				H[i-1] = h;
-				StartCoroutine (cr(h));
+				StartCoroutine (pop_in(h));
 			}
 		}
 
@@ -79,7 +79,7 @@ public class show_hearts : MonoBehaviour {
 	/// Pops a heart from zero scale up to its original size; it stops early if the heart is
 	/// destroyed.
 	/// </summary>
-	IEnumerator cr (GameObject g){
+	IEnumerator pop_in (GameObject g){
 		Vector3 sc = g.transform.localScale;
 		g.transform.localScale = Vector3.zero;
 		while(true){

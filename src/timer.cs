@@ -4,13 +4,13 @@ public class timer : MonoBehaviour {
 
     private bool upd;
 
-	private string an = string.Empty;
+	private string level_name = string.Empty;
 
 	void Start () {
 
 		InvokeRepeating("tim",1.0f,1.0f);
 
-		an = Application.loadedLevelName;
+		level_name = Application.loadedLevelName;
 		
 	}
 	
@@ -22,7 +22,7 @@ public class timer : MonoBehaviour {
 
     void Update() {
 
-		if (an == "map") {
+		if (level_name == "map") {
 			return;
 		}
 

@@ -151,7 +151,7 @@ public class boss_ctrl : MonoBehaviour {
 			for ( int i=0; i<7; i++ ) {
 				if ( Random.Range(0.0f,1.0f) > inst_chance ) continue;
 				thrown ++;
-				GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
+				GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(MAIN.diam*i,0,0),Quaternion.identity) as GameObject;
 				marble mm = g.GetComponent<marble>();
 				mm.status = "launch";
 				mm.herefrombeginning = false;
@@ -183,7 +183,7 @@ public class boss_ctrl : MonoBehaviour {
 				wait = true;
 				MAIN.launched = true;
 				for ( int i=0; i<7; i++ ) {
-					GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*i,0,0),Quaternion.identity) as GameObject;
+					GameObject g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(MAIN.diam*i,0,0),Quaternion.identity) as GameObject;
 					marble mm = g.GetComponent<marble>();
 					mm.status = "launch";
 					mm.herefrombeginning = false;
@@ -211,7 +211,7 @@ public class boss_ctrl : MonoBehaviour {
 	void shoot_one_rand () {
 		GameObject g;
 		// Random.Range with ints excludes the max, so the column is 0 to 7.
-		g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(0.8f*Random.Range(0,8),0,0),Quaternion.identity) as GameObject;
+		g = Instantiate (marbles_throw[Random.Range(0,marbles_throw.Length)],spwn.position + new Vector3(MAIN.diam*Random.Range(0,8),0,0),Quaternion.identity) as GameObject;
 		marble mm = g.GetComponent<marble>();
 		mm.status = "launch";
 		mm.herefrombeginning = false;

@@ -105,7 +105,7 @@ public class map_lateral : MonoBehaviour {
 			nm++;	
 		}
 		
-		if (cl>147)
+		if (cl>MAIN.LAST_LEVEL)
 		{
 			nm++;	
 		}

@@ -852,7 +852,7 @@ public class marble : MonoBehaviour
 	/// </summary>
 	Sprite md_setspr(string colors)
 	{
-		#region sprite_setting [start of big switch]
+		#region sprite_setting
 		if(colors == "12" || colors == "21")
 		{
 			return spr_double[0];
